@@ -116,7 +116,10 @@ namespace WPFCommonCtrls.Batch
             public event EventHandler CanExecuteChanged;
             public void Execute(object parameter)
             {
-                PropertyChanged(this, new PropertyChangedEventArgs("ExecuteDeleteCommand"));
+                if (PropertyChanged != null)
+                {
+                    PropertyChanged(this, new PropertyChangedEventArgs("ExecuteDeleteCommand"));
+                }
             }
             #endregion
         }
