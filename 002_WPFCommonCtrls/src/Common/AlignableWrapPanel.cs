@@ -79,11 +79,13 @@ namespace WPFCommonCtrls.Common
                     curLineSize = childDesiredSize;
                     if (childDesiredSize.Width > arrangeBounds.Width) //if it's just too big for one line
                     {
-                        // ++i makes the range [i, i+1) hold only the oversized child and leaves i
-                        // advanced past it before firstInLine is set.
-                        ArrangeLine(accumulatedHeight, childDesiredSize, arrangeBounds.Width, i, ++i);
+                        // The oversized child fills the line [i, i+1) alone, and the next child
+                        // starts a new line; the loop itself moves i on to that child.
+                        ArrangeLine(accumulatedHeight, childDesiredSize, arrangeBounds.Width, i, i + 1);
                         accumulatedHeight += childDesiredSize.Height;
                         curLineSize = new Size();
+                        firstInLine = i + 1;
+                        continue;
                     }
                     firstInLine = i;
                 }
