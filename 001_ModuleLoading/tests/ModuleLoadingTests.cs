@@ -12,16 +12,16 @@ namespace ModuleLoading.Tests
     /// </summary>
     public class CallRecorder : MarshalByRefObject
     {
-        public List<string> Calls = new List<string>();
+        private readonly List<string> calls = new List<string>();
 
         public void Record(string name)
         {
-            Calls.Add(name);
+            calls.Add(name);
         }
 
         public string[] GetCalls()
         {
-            return Calls.ToArray();
+            return calls.ToArray();
         }
     }
 
