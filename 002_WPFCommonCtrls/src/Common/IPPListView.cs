@@ -359,8 +359,15 @@ namespace WPFCommonCtrls.Common
                         break;
                 }
 
-                _Thumbnail = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                _Thumbnail = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(hBitmap);
+                g.Dispose();
+                bitmap.Dispose();
             }
+
+            [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+            private static extern bool DeleteObject(IntPtr hObject);
 
             public event PropertyChangedEventHandler PropertyChanged;
 
@@ -812,13 +819,14 @@ namespace WPFCommonCtrls.Common
 
         /// <summary>
         /// After the first tick, nStartTick is 0, so TickCount minus it is normally far above 1000
-        /// and later moves no longer restart the timer. The timer keeps raising HoverIPPItem every
-        /// 500 ms until MouseLeave.
+        /// and later moves no longer restart the timer. The timer stops, so HoverIPPItem is raised
+        /// once until MouseLeave.
         /// </summary>
         void timer_Tick(object sender, EventArgs e)
         {
             if (hoverItem != null)
             {
+                timer.Stop();
                 OnPropertyChanged(hoverItem.Id, "HoverIPPItem");
                 nStartTick = nDuration = 0;
             }

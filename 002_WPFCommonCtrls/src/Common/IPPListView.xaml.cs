@@ -129,12 +129,13 @@ namespace WPFCommonCtrls.Common
 		/// <summary>
 		/// Zeroing nStartTick makes later MouseMove durations equal the full TickCount, which is
 		/// normally far above 1000. After the hover has been reported, further moves therefore stop
-		/// restarting the timer.
+		/// restarting the timer, which stops here, so the hover is reported once.
 		/// </summary>
 		private void timer_Tick(object sender, EventArgs e)
 		{
 			if (hoverItem != null)
 			{
+				timer.Stop();
 				OnPropertyChanged(hoverItem.Id, "HoverIPPItem");
 				nStartTick = nDuration = 0;
 			}
@@ -517,13 +518,20 @@ namespace WPFCommonCtrls.Common
 				}
 
 				// convert the bitmap to BitmapSource
+				IntPtr hBitmap = bitmapThumbnail.GetHbitmap();
 				this._Thumbnail = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-					bitmapThumbnail.GetHbitmap(),
+					hBitmap,
 					IntPtr.Zero, Int32Rect.Empty,
 					BitmapSizeOptions.FromEmptyOptions());
+				DeleteObject(hBitmap);
+				g.Dispose();
+				bitmapThumbnail.Dispose();
 
 				return;
 			}
+
+			[System.Runtime.InteropServices.DllImport("gdi32.dll")]
+			private static extern bool DeleteObject(IntPtr hObject);
 
 			public event PropertyChangedEventHandler PropertyChanged;
 			public bool CanExecute(object parameter)

@@ -51,7 +51,13 @@ namespace WPFCommonCtrls.Common
             }
             if (sClipboard != null)
             {
+                // Tokens on the pasted lines above the caret's line are turned into chips here.
+                Paragraph para = tc.Selection.Start.Paragraph;
                 tc.SetSelectionText(sClipboard);
+                for (; para != null && para != tc.CaretPosition.Paragraph; para = para.NextBlock as Paragraph)
+                    foreach (Run run in para.Inlines.OfType<Run>().ToList())
+                        for (string token; !string.IsNullOrEmpty(token = TokenMatcher(run.Text)); )
+                            ReplaceTextWithToken(run.Text, token, para);
             }
             e.Handled = true;
             e.CancelCommand();
@@ -66,7 +72,7 @@ namespace WPFCommonCtrls.Common
             TokenizerControl tc = (TokenizerControl)sender;
             IDataObject d = (e as DataObjectCopyingEventArgs).DataObject;
             string strTxt = tc.SelectedTextWithTags;
-            d.SetData(strTxt);
+            d.SetData(DataFormats.UnicodeText, strTxt);
             e.Handled = true;
 
         }
@@ -100,7 +106,7 @@ namespace WPFCommonCtrls.Common
         }
 
         /// <summary>
-        /// Splits the run that ends with inputText into the text before the token, a chip, and the
+        /// Splits the run that starts with inputText into the text before the token, a chip, and the
         /// text after the token. TextChanged is unhooked meanwhile so these inline edits do not
         /// call the handler again.
         /// </summary>
@@ -108,8 +114,8 @@ namespace WPFCommonCtrls.Common
         {
             this.TextChanged -= new TextChangedEventHandler(TokenizerControl_TextChanged);
 
-            // When no run in the paragraph ends with inputText, nothing changes.
-            var inline = (para.Inlines).FirstOrDefault(inline1 => inline1 is Run && ((Run)inline1).Text.EndsWith(inputText)) as Run;
+            // When no run in the paragraph starts with inputText, nothing changes.
+            var inline = (para.Inlines).FirstOrDefault(inline1 => inline1 is Run && ((Run)inline1).Text.StartsWith(inputText)) as Run;
 
             if (inline != null)
             {

@@ -51,8 +51,13 @@ namespace WPFCommonCtrls.Common
             if (text != null)
             {
                 // The text goes in as plain text, and TextChanged then converts any codes behind
-                // the caret.
+                // the caret. Codes on the pasted lines above the caret's line are converted here.
+                var para = uc.Selection.Start.Paragraph;
                 uc.SetSelectionText(text);
+                for (; para != null && para != uc.CaretPosition.Paragraph; para = para.NextBlock as Paragraph)
+                    foreach (var run in para.Inlines.OfType<Run>().ToList())
+                        for (string token; !string.IsNullOrEmpty(token = TokenMatcher(run.Text)); )
+                            ReplaceTextWithToken(run.Text, token, para);
                 e.Handled = true;
                 // Cancelling stops the built-in paste from inserting the same content a second
                 // time.
@@ -69,7 +74,7 @@ namespace WPFCommonCtrls.Common
             // The clipboard gets the raw codes taken from chip Tags, so pasting back into this
             // control rebuilds the chips.
             var text = uc.SelectedTextWithTags;
-            dataObject.SetData(text);
+            dataObject.SetData(DataFormats.UnicodeText, text);
             e.Handled = true;
         }
 
@@ -101,9 +106,9 @@ namespace WPFCommonCtrls.Common
             // is being changed.
             this.TextChanged -= TokenizerControl_TextChanged;
 
-            // Takes the first run in the paragraph whose text ends with inputText. Callers pass
-            // either a whole run's text or the text before the caret.
-            Run foundme = para.Inlines.FirstOrDefault(inline => { var run = inline as Run; return run != null && run.Text.EndsWith(inputText); }) as Run;
+            // Takes the first run in the paragraph whose text starts with inputText. Callers pass
+            // either a whole run's text or the run's text before the caret.
+            Run foundme = para.Inlines.FirstOrDefault(inline => { var run = inline as Run; return run != null && run.Text.StartsWith(inputText); }) as Run;
             if (foundme != null)
             {
                 var tokenContainer = CreateTokenContainer(inputText, token);
