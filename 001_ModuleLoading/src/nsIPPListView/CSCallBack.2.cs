@@ -14,7 +14,7 @@ namespace nsIPPListView
         { this.m_IPPListViewWrapper = pWrapper; }
 
         private unsafe void ReleaseWrapper()
-        { this.m_IPPListViewWrapper = (CIPPListViewWrapper*) null; }
+        { this.m_IPPListViewWrapper = null; }
 
         /// <summary>
         /// Clears the pointer only when disposing is true; the native wrapper itself is never freed
@@ -23,7 +23,7 @@ namespace nsIPPListView
         protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (disposing)
-            { this.m_IPPListViewWrapper = (CIPPListViewWrapper*) null; }
+            { this.m_IPPListViewWrapper = null; }
         }
 
         public void Dispose()
