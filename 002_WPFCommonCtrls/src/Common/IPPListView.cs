@@ -110,7 +110,7 @@ namespace WPFCommonCtrls.Common
                 }
                 else if ((item is IPPNewFromTemplateCategorySeparatorItem))
                 {
-                    return userControl.FindResource("IPPNewFromTemplateCategorySeparatorItemStyle") as Style; ;
+                    return userControl.FindResource("IPPNewFromTemplateCategorySeparatorItemStyle") as Style;
                 }
                 else if (item is IPPNewTemplateCategoryItem)
                 {
@@ -323,7 +323,7 @@ namespace WPFCommonCtrls.Common
                 bitmapImage.DecodePixelWidth = 160;
                 bitmapImage.StreamSource = ms;
                 bitmapImage.EndInit();
-                _Thumbnail = (BitmapSource)bitmapImage;
+                _Thumbnail = bitmapImage;
             }
 
             public enum PreviewThumbnailType
@@ -495,10 +495,10 @@ namespace WPFCommonCtrls.Common
                         )
                     {
                         // keep the thumbnail's width at 120px, while adjust the height accordingly
-                        double newWidth = _Thumbnail.PixelHeight * (120.0 / _Thumbnail.PixelWidth);
+                        double newHeight = _Thumbnail.PixelHeight * (120.0 / _Thumbnail.PixelWidth);
                         ThumbWidth = 120;
-                        ThumbHeight = newWidth;
-                        GridHeight = newWidth + 20;
+                        ThumbHeight = newHeight;
+                        GridHeight = newHeight + 20;
                     }
                 }
             }

@@ -49,7 +49,6 @@ namespace WPFCommonCtrls.Common
 			// FindResource throws if the key is not in the resources, so these style keys must
 			// stay in step with the XAML.
 			ippListView.Style = (Style)FindResource("LisBoxStyle_Normal");
-			return;
 		}
 
 		/// <summary>
@@ -77,7 +76,6 @@ namespace WPFCommonCtrls.Common
 			Style tmp = ippListView.Style;
 			ippListView.Style = null;
 			ippListView.Style = tmp;
-			return;
 		}
 
 		/// <summary>
@@ -296,7 +294,6 @@ namespace WPFCommonCtrls.Common
 			public IPPItem(IDictionary<string, object> _attributes)
 			{
 				this.attributes = _attributes;
-				return;
 			}
 
 			public BitmapSource Thumbnail
@@ -445,7 +442,7 @@ namespace WPFCommonCtrls.Common
 				get { return this; }
 			}
 
-			public BitmapSource Thumbnail { get { return (this._Thumbnail); } 
+			public BitmapSource Thumbnail { get { return this._Thumbnail; } 
 											set { this._Thumbnail = value;} }
 
 			/// <summary>
@@ -457,7 +454,6 @@ namespace WPFCommonCtrls.Common
 				this.ItemIndex = index;
 
 				this.CreatePreviewThumbnail(PreviewThumbnailType.NoIcon);
-				return;
 			}
 
 			/// <summary>
@@ -472,7 +468,7 @@ namespace WPFCommonCtrls.Common
 				byte[] bytes = new byte[fi.Length];
 
 				FileStream fs = File.OpenRead(thumbnailName);
-				fs.Read(bytes, 0, (int)(fi.Length));
+				fs.Read(bytes, 0, (int)fi.Length);
 				
 				System.IO.MemoryStream ms = new MemoryStream();
 				ms.Write(bytes, 0, (int)fi.Length);
@@ -485,8 +481,6 @@ namespace WPFCommonCtrls.Common
 				bi.StreamSource = ms;
 				bi.EndInit();
 				this._Thumbnail = bi;
-
-				return;
 			}
 
 			/// <summary>
@@ -526,8 +520,6 @@ namespace WPFCommonCtrls.Common
 				DeleteObject(hBitmap);
 				g.Dispose();
 				bitmapThumbnail.Dispose();
-
-				return;
 			}
 
 			[System.Runtime.InteropServices.DllImport("gdi32.dll")]
@@ -547,7 +539,6 @@ namespace WPFCommonCtrls.Common
 			public void Execute(object parameter)
 			{
 				PropertyChanged(this, new PropertyChangedEventArgs("SelectionChanged"));
-				return;
 			}
 		}
 
@@ -574,7 +565,6 @@ namespace WPFCommonCtrls.Common
 			public IPPNewTemplateItem(IDictionary<string, object> _attributes)
 			{
 				this.attributes = _attributes;
-				return;
 			}
 
 			private string ThumbnailURL
@@ -584,7 +574,7 @@ namespace WPFCommonCtrls.Common
 					// The thumbnail value may hold several entries separated by ';'. Only the
 					// first is loaded, and a value without ';' is used whole.
 					string[] toks = (attributes["thumbnail"] as string).Split(';');
-					return (toks[0]);
+					return toks[0];
 				}
 			}
 
@@ -802,7 +792,7 @@ namespace WPFCommonCtrls.Common
 				}
 			}
 
-            public bool IsFirstCategory() { return (CategoryType == "first"); }
+            public bool IsFirstCategory() { return CategoryType == "first"; }
 		}
 
 		/// <summary>
@@ -831,14 +821,14 @@ namespace WPFCommonCtrls.Common
 
 			if (itemDictionary.ContainsKey("IPP_TYPE") && (itemDictionary["IPP_TYPE"] as string == "section"))
 			{
-				ItemsData.Add((itemDictionary["title"] as string));
+				ItemsData.Add(itemDictionary["title"] as string);
 			}
 			else
 			{
 				ItemsData.Add(new IPPItem(itemDictionary));
 			}
 
-			return (true);
+			return true;
 		}
 
         /// <summary>
@@ -852,14 +842,14 @@ namespace WPFCommonCtrls.Common
 
             if (itemDictionary.ContainsKey("IPP_TYPE") && (itemDictionary["IPP_TYPE"] as string == "section"))
             {
-                ItemsData.Add((itemDictionary["title"] as string));
+                ItemsData.Add(itemDictionary["title"] as string);
             }
             else
             {
                 ItemsData.Add(new IPPNewTemplateItem(itemDictionary));
             }
 
-            return (true);
+            return true;
         }
 
 		/// <summary>
@@ -883,7 +873,7 @@ namespace WPFCommonCtrls.Common
                         if (ippItem.Id == Id)
                         {
                             ippItem.IsPurchased = (bool)itemDictionary["isPurchased"];
-                            return (true);
+                            return true;
                         }
                     }
                     if (item is IPPNewTemplateItem)
@@ -892,12 +882,12 @@ namespace WPFCommonCtrls.Common
                         if (newtemplateItem.Id == Id)
                         {
                             newtemplateItem.IsPurchased = (bool)itemDictionary["isPurchased"];
-                            return (true);
+                            return true;
                         }
                     }
                 }
             }
-			return (false);
+			return false;
 		}
 
 		/// <summary>
@@ -920,7 +910,7 @@ namespace WPFCommonCtrls.Common
 				}
 			}
 
-			return (true);
+			return true;
 		}
 
 		/// <summary>
@@ -929,7 +919,6 @@ namespace WPFCommonCtrls.Common
 		public void SelectItem(int index)
 		{
 			ippListView.SelectedIndex = index;
-			return;
 		}
 	}
 }
