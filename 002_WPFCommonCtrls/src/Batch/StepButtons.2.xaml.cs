@@ -46,7 +46,7 @@ namespace WPFCommonCtrls.Batch
 
         #region INotifyPropertyChanged Members
 
-        public event PropertyChangedEventHandler PropertyChanged = null;
+        public event PropertyChangedEventHandler PropertyChanged;
         private void OnPropertyChanged(string sName)
         {
             if (this.PropertyChanged != null)
@@ -95,7 +95,7 @@ namespace WPFCommonCtrls.Batch
         {
             get
             {
-                for (int i = 0; i < stepButtons.Count<RadioButton>(); i++)
+                for (int i = 0; i < stepButtons.Count(); i++)
                 {
                     if (stepButtons[i].IsChecked == true)
                         return i;

@@ -115,7 +115,7 @@ namespace WPFCommonCtrls.Common
             this.TextChanged -= new TextChangedEventHandler(TokenizerControl_TextChanged);
 
             // When no run in the paragraph starts with inputText, nothing changes.
-            var inline = (para.Inlines).FirstOrDefault(inline1 => inline1 is Run && ((Run)inline1).Text.StartsWith(inputText)) as Run;
+            var inline = para.Inlines.FirstOrDefault(inline1 => inline1 is Run && ((Run)inline1).Text.StartsWith(inputText)) as Run;
 
             if (inline != null)
             {
@@ -254,7 +254,7 @@ namespace WPFCommonCtrls.Common
                         {
                             if (inl is Run)
                             {
-                                string inputText = ((Run)(inl)).Text;
+                                string inputText = ((Run)inl).Text;
                                 string token = TokenMatcher(inputText);
                                 if (token != null && token.Length > 0)
                                 {

@@ -139,7 +139,7 @@ namespace WPFCommonCtrls.Common
                             if (inline is Run)
                                 sb.Append(((Run)inline).Text);
                             else if (inline is InlineUIContainer)
-                                sb.Append(((((InlineUIContainer)inline).Child as ContentPresenter).Tag) as string);
+                                sb.Append((((InlineUIContainer)inline).Child as ContentPresenter).Tag as string);
                         }
                         // Each paragraph ends with a newline, and the trailing ones are trimmed.
                         // Blocks that are not paragraphs are skipped.
@@ -191,7 +191,7 @@ namespace WPFCommonCtrls.Common
                             }
                             else if (inline is InlineUIContainer && Selection.Contains(((InlineUIContainer)inline).ContentStart) && Selection.Contains(((InlineUIContainer)inline).ContentEnd))
                             {
-                                sb.Append(((((InlineUIContainer)inline).Child as ContentPresenter).Tag) as string);
+                                sb.Append((((InlineUIContainer)inline).Child as ContentPresenter).Tag as string);
                             }
                         }
 
@@ -245,7 +245,6 @@ namespace WPFCommonCtrls.Common
             // Collapses the selection to the end of the document so the caret follows the inserted
             // text.
             Selection.Select(CaretPosition.DocumentEnd, CaretPosition.DocumentEnd);
-            return;
         }
 
         public void SetSelectionText(string sText)
